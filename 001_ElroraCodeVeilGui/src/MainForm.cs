@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 
@@ -45,6 +44,7 @@ namespace Elrora.CodeVeil.Gui
 			this.Controls.Add(this._searchPaths);
 			this.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
 			this.Name = "MainForm";
+			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
 			this.Text = "CodeVeil";
 			this.ResumeLayout(false);
 		}
@@ -64,13 +64,12 @@ namespace Elrora.CodeVeil.Gui
 		}
 
 		/// <summary>
-		/// Opens a page of the help installed beside the program with the system's viewer. The
-		/// page is an address relative to the program's folder, escaped as in a URL.
+		/// Opens a page of the help installed beside the program with the system's help viewer.
+		/// The page is an address relative to the program's folder, escaped as in a URL.
 		/// </summary>
 		public static void ShowHelp(string page)
 		{
-			Uri help = new Uri(new Uri(AppDomain.CurrentDomain.BaseDirectory), page);
-			Process.Start(help.LocalPath);
+			Help.ShowHelp(null, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Uri.UnescapeDataString(page)));
 		}
 	}
 }
