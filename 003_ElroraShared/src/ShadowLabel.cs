@@ -262,7 +262,6 @@ namespace Elrora.Shared
 					// Adds the combined left and right shadow insets to the measured text width.
 					// With the example above that is 1 + 5 = 6 extra pixels.
 					szf.Width += Math.Max(0, int.MaxValue/2 - rctContentBounds.Width);
-					szf.Width += rctContentBounds.X;
 					// The measured height is returned unchanged, so vertical shadow room is not
 					// added to the preferred size.
 					rctContentBounds.Height += rctContentBounds.Y;
