@@ -1,0 +1,118 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using Elrora.Shared;
+using Xunit;
+
+namespace Elrora.Shared.Tests
+{
+	public class ToolboxTests
+	{
+		private const string Dot = "asmres://Tests/Tests.data.dot.png";
+
+		private static byte[] ReadAll(Stream s)
+		{
+			using(s)
+			using(MemoryStream mem = new MemoryStream())
+			{
+				s.CopyTo(mem);
+				return mem.ToArray();
+			}
+		}
+
+		private static string CacheFile(string addresses)
+		{
+			return Path.Combine(Path.GetTempPath(), addresses.GetHashCode().ToString("X") + ".tmp");
+		}
+
+		[Fact]
+		public void GetResource_reads_an_embedded_resource()
+		{
+			File.Delete(CacheFile(Dot));
+			byte[] png = ReadAll(Toolbox.GetResource(Dot));
+			Assert.Equal(73, png.Length);
+			Assert.Equal((byte)'P', png[1]);
+			Assert.Null(Toolbox.GetResource("asmres://Tests/Tests.data.none.png"));
+			Assert.Null(Toolbox.GetResource("asmres://NoSuchAssembly/x.png"));
+		}
+
+		[Fact]
+		public void GetResource_takes_the_first_address_that_works_and_caches_it()
+		{
+			string missing = new Uri(Path.Combine(Path.GetTempPath(), "no-such-file.png")).ToString();
+			string addresses = missing + "|" + Dot;
+			string cache = CacheFile(addresses);
+			File.Delete(cache);
+			try
+			{
+				string address;
+				byte[] png = ReadAll(Toolbox.GetResource(addresses, out address, TimeSpan.FromMinutes(1)));
+				Assert.Equal(Dot.ToLowerInvariant(), address.ToLowerInvariant());
+				Assert.Equal(73, png.Length);
+				Assert.Equal(png, File.ReadAllBytes(cache));
+
+				File.WriteAllBytes(cache, new byte[] { 1, 2 });
+				Assert.Equal(new byte[] { 1, 2 }, ReadAll(Toolbox.GetResource(addresses)));
+			}
+			finally
+			{
+				File.Delete(cache);
+			}
+		}
+
+		[Fact]
+		public void GetImage_makes_an_image_from_an_address()
+		{
+			File.Delete(CacheFile(new Uri(Dot).ToString()));
+			using(Image image = Toolbox.GetImage(new Uri(Dot)))
+			{
+				Assert.Equal(new Size(2, 2), image.Size);
+				Assert.Equal(Color.Red.ToArgb(), ((Bitmap)image).GetPixel(1, 1).ToArgb());
+			}
+			Assert.Null(Toolbox.GetImage(new Uri("asmres://Tests/Tests.Tests.resources")));
+		}
+
+		[Fact]
+		public void MakeFriendlyName_splits_words_and_numbers()
+		{
+			Assert.Equal("Home Page URL", Toolbox.MakeFriendlyName("HomePageUrl", true));
+			Assert.Equal("Home page title", Toolbox.MakeFriendlyName("HomePageTitle", false));
+			Assert.Equal("Item 42 Count", Toolbox.MakeFriendlyName("Item42Count", true));
+			Assert.Equal("Main GUI", Toolbox.MakeFriendlyName("MainGui", true));
+			Assert.Null(Toolbox.MakeFriendlyName(null, true));
+		}
+
+		[Fact]
+		public void UrlEncode_escapes_reserved_and_wide_characters()
+		{
+			Assert.Equal("a%20b%3Ac%2F%28d%29%2B%2C%E9~", Toolbox.UrlEncode("a b:c/(d)+,\u00e9~"));
+		}
+
+		[Fact]
+		public void MakeRelativePath_climbs_from_the_root_file_folder()
+		{
+			string s = Path.DirectorySeparatorChar.ToString();
+			string root = Path.Combine(Path.GetTempPath(), "a" + s + "b" + s + "f.txt");
+			string target = Path.Combine(Path.GetTempPath(), "a" + s + "c" + s + "g.txt");
+			Assert.Equal(".." + s + "c" + s + "g.txt", Toolbox.MakeRelativePath(root, target));
+			Assert.Equal("c" + s + "g.txt", Toolbox.MakeRelativePath(root, "c" + s + "g.txt"));
+		}
+
+		[Fact]
+		public void TransparentForm_hosts_added_controls_on_the_key_colour()
+		{
+			using(TransparentForm form = new TransparentForm())
+			{
+				Label label = new Label();
+				form.AddControl(label);
+				Assert.NotSame(form, label.Parent);
+				Assert.Equal(Color.FromArgb(254, 254, 254), label.BackColor);
+
+				form.HostTransparencyKey = Color.Magenta;
+				Assert.Equal(Color.Magenta, label.BackColor);
+				Assert.Equal(Color.Magenta, form.HostTransparencyKey);
+			}
+		}
+	}
+}
