@@ -124,8 +124,8 @@ namespace Elrora.Shared.Tests
 				Assert.Equal("Tomorrow", StringUtility.FormatDate(now.AddDays(1.5)));
 				Assert.Equal("Last Month", StringUtility.FormatDate(now.AddDays(-20)));
 				bool shortDuration = true;
-				DateTime old = now.AddDays(-40);
-				Assert.Equal(old.ToUniversalTime().ToString("d"), StringUtility.FormatDate(old, 0, null, ref shortDuration));
+				DateTime late = new DateTime(2020, 1, 1, 23, 0, 0, DateTimeKind.Utc);
+				Assert.Equal("01/02/2020 @ 1:00 AM", StringUtility.FormatShortDateAndTime(late, 2, CultureInfo.InvariantCulture, ref shortDuration));
 				Assert.False(shortDuration);
 				Assert.StartsWith("Today @ ", StringUtility.FormatShortDateAndTime(now));
 

@@ -167,8 +167,8 @@ namespace Elrora.Shared {
 
 			dateTime = DateTime.UtcNow;
 			date = date.ToUniversalTime();
-			date.AddHours((double)offset);
-			dateTime.AddHours((double)offset);
+			date = date.AddHours((double)offset);
+			dateTime = dateTime.AddHours((double)offset);
 			timeSpan = dateTime.Subtract(date);
 			// Days is positive for past dates and negative for future ones.
 			double days = timeSpan.TotalDays;
@@ -239,10 +239,9 @@ namespace Elrora.Shared {
 		/// <returns>The user-friendly date string.</returns>
 		public static string FormatShortDateAndTime(DateTime date, int offset, IFormatProvider provider, ref bool shortDuration) {
 			date = date.ToUniversalTime();
-			date.AddHours((double)offset);
 			string dateStamp = FormatDate(date, offset, provider, ref shortDuration);
 
-			return string.Format(provider, "{0} @ {1:h:mm tt}", dateStamp, date);
+			return string.Format(provider, "{0} @ {1:h:mm tt}", dateStamp, date.AddHours((double)offset));
 		}
 
 		/// <summary>
