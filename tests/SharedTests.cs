@@ -248,22 +248,29 @@ namespace Elrora.Shared.Tests
 			shadow.Opacity = 255;
 			shadow.OffsetX = 6;
 			shadow.OffsetY = 6;
-			using(Bitmap bmp = new Bitmap(80, 40, PixelFormat.Format32bppArgb))
+			using(Bitmap image = new Bitmap(6, 6, PixelFormat.Format32bppArgb))
+			using(Bitmap bmp = new Bitmap(100, 40, PixelFormat.Format32bppArgb))
 			using(Graphics g = Graphics.FromImage(bmp))
 			using(Font font = new Font(FontFamily.GenericSansSerif, 16, FontStyle.Bold))
 			{
+				using(Graphics ig = Graphics.FromImage(image))
+					ig.Clear(Color.Blue);
 				g.Clear(Color.White);
-				ImageEffects.PaintText(g, "WW", Color.Black, font, ContentAlignment.TopLeft, 0, 0, null, false, shadow, new Rectangle(0, 0, 80, 40));
+				ImageEffects.PaintText(g, "WW", Color.Black, font, ContentAlignment.TopLeft, 0, 0, image, false, shadow, new Rectangle(0, 0, 100, 40));
 
-				bool red = false, black = false;
+				bool red = false, blue = false, black = false;
 				for(int x = 0; x < bmp.Width; x++)
 					for(int y = 0; y < bmp.Height; y++)
 					{
 						Color c = bmp.GetPixel(x, y);
 						red |= c.R > 200 && c.G < 150;
-						black |= c.R < 60 && c.G < 60;
+						// The image sits at the left; the text is moved past it.
+						blue |= x < 6 && c.B > 200 && c.R < 60;
+						black |= x >= 10 && c.R < 60 && c.G < 60 && c.B < 60;
+						Assert.False(x < 10 && c.R < 60 && c.B < 60, "text over the image");
 					}
 				Assert.True(red, "no shadow");
+				Assert.True(blue, "no image");
 				Assert.True(black, "no text");
 			}
 		}
