@@ -8,7 +8,6 @@ using System.Reflection.Emit;
 using System.Threading;
 using System.Windows.Forms;
 using Label = System.Windows.Forms.Label;
-using Elrora.Shared;
 using Xunit;
 
 namespace Elrora.Shared.Tests
