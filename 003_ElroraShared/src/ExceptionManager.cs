@@ -624,7 +624,7 @@ namespace Elrora.Shared {
 
 			if(ex.InnerException != null) {
 				sb.Append(" ---> ");
-				sb.Append(FormatException(ex.InnerException));
+				sb.Append(FormatException(ex.InnerException, debugMode));
 				sb.Append(Environment.NewLine);
 				sb.Append("   --- EOE ---");
 				sb.Append(Environment.NewLine);
