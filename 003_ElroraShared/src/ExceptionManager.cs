@@ -624,7 +624,7 @@ namespace Elrora.Shared {
 
 			if(ex.InnerException != null) {
 				sb.Append(" ---> ");
-				sb.Append(FormatException(ex.InnerException));
+				sb.Append(FormatException(ex.InnerException, debugMode));
 				sb.Append(Environment.NewLine);
 				sb.Append("   --- EOE ---");
 				sb.Append(Environment.NewLine);
@@ -854,6 +854,8 @@ namespace Elrora.Shared {
 						processorSettings._configValues.Add( addNode.Name, addNode.Value.Trim() );
 					}
 
+					if (processorSettings._key == null)
+						processorSettings._key = processorSettings._type.AssemblyQualifiedName;
 					settings._processors.Add(processorSettings._key, processorSettings);
 				}
 			}
