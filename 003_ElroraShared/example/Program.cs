@@ -28,7 +28,8 @@ namespace Elrora.Shared.Example
   resource <address|address...>  Toolbox.GetResource, e.g.
                                  asmres://Elrora.Shared.Example/Elrora.Shared.Example.hello.txt
   image <address>                Toolbox.GetImage
-  shadow <text> <png file>       ImageEffects.PaintText with a DropShadow, saved as PNG";
+  shadow <text> <png file>       ImageEffects.PaintText with a DropShadow, saved as PNG
+  exception <message>            ExceptionManager.Process through App.config's XML log";
 
 		public static int Main(string[] args)
 		{
@@ -113,6 +114,17 @@ namespace Elrora.Shared.Example
 							bmp.Save(args[2], ImageFormat.Png);
 							Console.WriteLine("wrote {0} ({1}x{2})", args[2], bmp.Width, bmp.Height);
 						}
+						break;
+					case "exception":
+						try
+						{
+							throw new InvalidOperationException(input);
+						}
+						catch(InvalidOperationException e)
+						{
+							ExceptionManager.Process(e, true);
+						}
+						Console.Write(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Exceptions.xml")));
 						break;
 					default:
 						Console.WriteLine(Usage);
