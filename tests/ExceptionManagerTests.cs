@@ -13,192 +13,198 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>
-    /// Records the processors called (by their "name" setting) for each exception; throws Fault when set.
-    /// </summary>
-    public class RecordingProcessor : IExceptionProcessor
-    {
-        public static readonly List<KeyValuePair<Exception, string>> Calls = new List<KeyValuePair<Exception, string>>();
-        public Exception Fault;
+	/// <summary>
+	/// Records the processors called (by their "name" setting) for each exception; throws Fault when set.
+	/// </summary>
+	public class RecordingProcessor : IExceptionProcessor
+	{
+		public static readonly List<KeyValuePair<Exception, string>> Calls = new List<KeyValuePair<Exception, string>>();
+		public Exception Fault;
 
-        public bool Enabled { get; set; } = true;
+		private bool _enabled = true;
 
-        public virtual bool IsInteractive
-        {
-            get { return false; }
-        }
+		public bool Enabled
+		{
+			get { return _enabled; }
+			set { _enabled = value; }
+		}
 
-        public bool ProcessException(Exception exception, NameValueCollection additionalInformation, NameValueCollection configValues, Hashtable state)
-        {
-            if (Fault != null)
-                throw Fault;
-            Calls.Add(new KeyValuePair<Exception, string>(exception, configValues["name"]));
-            return false;
-        }
+		public virtual bool IsInteractive
+		{
+			get { return false; }
+		}
 
-        public static List<string> CalledFor(Exception exception)
-        {
-            List<string> names = new List<string>();
-            foreach (KeyValuePair<Exception, string> call in Calls)
-            {
-                if (call.Key == exception)
-                    names.Add(call.Value);
-            }
-            names.Sort(StringComparer.Ordinal);
-            return names;
-        }
-    }
+		public bool ProcessException(Exception exception, NameValueCollection additionalInformation, NameValueCollection configValues, Hashtable state)
+		{
+			if (Fault != null)
+				throw Fault;
+			Calls.Add(new KeyValuePair<Exception, string>(exception, configValues["name"]));
+			return false;
+		}
 
-    public class InteractiveRecordingProcessor : RecordingProcessor
-    {
-        public override bool IsInteractive
-        {
-            get { return true; }
-        }
-    }
+		public static List<string> CalledFor(Exception exception)
+		{
+			List<string> names = new List<string>();
+			foreach (KeyValuePair<Exception, string> call in Calls)
+			{
+				if (call.Key == exception)
+					names.Add(call.Value);
+			}
+			names.Sort(StringComparer.Ordinal);
+			return names;
+		}
+	}
 
-    /// <summary>
-    /// ExceptionManager as a program sets it up: the exceptionManagement section of Tests.dll.config (App.config).
-    /// </summary>
-    public class ExceptionManagerTests
-    {
-        private static string Output(string name)
-        {
-            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name);
-        }
+	public class InteractiveRecordingProcessor : RecordingProcessor
+	{
+		public override bool IsInteractive
+		{
+			get { return true; }
+		}
+	}
 
-        [Fact]
-        public void ProcessCallsTheEnabledProcessors()
-        {
-            Exception quiet = new InvalidOperationException("quiet " + Guid.NewGuid());
-            Exception asked = new InvalidOperationException("asked " + Guid.NewGuid());
-            StringWriter trace = new StringWriter();
-            TextWriterTraceListener listener = new TextWriterTraceListener(trace);
-            Trace.Listeners.Add(listener);
-            try
-            {
-                Assert.False(ExceptionManager.Process(quiet, true));
-                Assert.False(ExceptionManager.Process(asked, false));
-            }
-            finally
-            {
-                Trace.Listeners.Remove(listener);
-            }
+	/// <summary>
+	/// ExceptionManager as a program sets it up: the exceptionManagement section of Tests.dll.config (App.config).
+	/// </summary>
+	public class ExceptionManagerTests
+	{
+		private static string Output(string name)
+		{
+			return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name);
+		}
 
-            Assert.Equal(new[] { "first", "unkeyed" }, RecordingProcessor.CalledFor(quiet));
-            Assert.Equal(new[] { "asking", "first", "unkeyed" }, RecordingProcessor.CalledFor(asked));
-            Assert.Contains("InvalidOperationException: " + quiet.Message, trace.ToString());
+		[Fact]
+		public void ProcessCallsTheEnabledProcessors()
+		{
+			Exception quiet = new InvalidOperationException("quiet " + Guid.NewGuid());
+			Exception asked = new InvalidOperationException("asked " + Guid.NewGuid());
+			StringWriter trace = new StringWriter();
+			TextWriterTraceListener listener = new TextWriterTraceListener(trace);
+			Trace.Listeners.Add(listener);
+			try
+			{
+				Assert.False(ExceptionManager.Process(quiet, true));
+				Assert.False(ExceptionManager.Process(asked, false));
+			}
+			finally
+			{
+				Trace.Listeners.Remove(listener);
+			}
 
-            RecordingProcessor failing = new RecordingProcessor();
-            failing.Fault = new IOException("disk full");
-            ExceptionManager.RegisterProcessor("failing", failing);
-            try
-            {
-                ExceptionManagementException error = Assert.Throws<ExceptionManagementException>(() => ExceptionManager.Process(quiet, true));
-                Assert.Same(failing.Fault, error.InnerException);
-                Assert.True(ExceptionManager.Process(error, true));
-            }
-            finally
-            {
-                ExceptionManager.UnregisterProcessor("failing");
-            }
-        }
+			Assert.Equal(new[] { "first", "unkeyed" }, RecordingProcessor.CalledFor(quiet));
+			Assert.Equal(new[] { "asking", "first", "unkeyed" }, RecordingProcessor.CalledFor(asked));
+			Assert.Contains("InvalidOperationException: " + quiet.Message, trace.ToString());
 
-        [Fact]
-        public void XmlLogWritesTheExceptionsToItsFile()
-        {
-            string file = Output("ExceptionLog.xml");
-            File.Delete(file);
-            string id = Guid.NewGuid().ToString();
-            NameValueCollection info = new NameValueCollection();
-            info.Add("Order", id);
-            ExceptionManager.Process(new InvalidOperationException("first " + id), true);
-            ExceptionManager.Process(new InvalidOperationException("second " + id, new ArgumentException("inner " + id)), true, info);
+			RecordingProcessor failing = new RecordingProcessor();
+			failing.Fault = new IOException("disk full");
+			ExceptionManager.RegisterProcessor("failing", failing);
+			try
+			{
+				ExceptionManagementException error = Assert.Throws<ExceptionManagementException>(() => ExceptionManager.Process(quiet, true));
+				Assert.Same(failing.Fault, error.InnerException);
+				Assert.True(ExceptionManager.Process(error, true));
+			}
+			finally
+			{
+				ExceptionManager.UnregisterProcessor("failing");
+			}
+		}
 
-            XmlDocument log = new XmlDocument();
-            log.Load(file);
-            Assert.NotNull(log.SelectSingleNode("/Exceptions/Exception[Message='first " + id + "']"));
-            XmlNode second = log.SelectSingleNode("/Exceptions/Exception[Message='second " + id + "']");
-            Assert.Equal("System.ArgumentException", second.SelectSingleNode("Exception/@type").Value);
-            Assert.Equal("inner " + id, second.SelectSingleNode("Exception/Message").InnerText);
-            Assert.Equal(id, second.SelectSingleNode("AdditionalInformation/Item[@key='Order']/@value").Value);
-        }
+		[Fact]
+		public void XmlLogWritesTheExceptionsToItsFile()
+		{
+			string file = Output("ExceptionLog.xml");
+			File.Delete(file);
+			string id = Guid.NewGuid().ToString();
+			NameValueCollection info = new NameValueCollection();
+			info.Add("Order", id);
+			ExceptionManager.Process(new InvalidOperationException("first " + id), true);
+			ExceptionManager.Process(new InvalidOperationException("second " + id, new ArgumentException("inner " + id)), true, info);
 
-        [Fact]
-        public void SystemReportHoldsTheReportAndTheHandlersFiles()
-        {
-            string folder = Output("SystemReport");
-            if (Directory.Exists(folder))
-                Directory.Delete(folder, true);
-            AdditionalInfoEventHandler handler = delegate(object sender, AdditionalInfoEventArgs e)
-            {
-                SecurePackageFile file = new SecurePackageFile();
-                file.Path = "notes.txt";
-                file.Data = Encoding.UTF8.GetBytes("user notes");
-                e.Files.Add(file);
-            };
-            ExceptionManager.NeedAdditionalInfo += handler;
-            try
-            {
-                ExceptionManager.GenerateSystemReport();
-            }
-            finally
-            {
-                ExceptionManager.NeedAdditionalInfo -= handler;
-            }
+			XmlDocument log = new XmlDocument();
+			log.Load(file);
+			Assert.NotNull(log.SelectSingleNode("/Exceptions/Exception[Message='first " + id + "']"));
+			XmlNode second = log.SelectSingleNode("/Exceptions/Exception[Message='second " + id + "']");
+			Assert.Equal("System.ArgumentException", second.SelectSingleNode("Exception/@type").Value);
+			Assert.Equal("inner " + id, second.SelectSingleNode("Exception/Message").InnerText);
+			Assert.Equal(id, second.SelectSingleNode("AdditionalInformation/Item[@key='Order']/@value").Value);
+		}
 
-            Assert.Equal("user notes", File.ReadAllText(Path.Combine(folder, "notes.txt")));
-            XmlDocument report = new XmlDocument();
-            report.LoadXml(File.ReadAllText(Path.Combine(folder, "__Report.xml"), Encoding.UTF8));
-            Assert.Equal("System report trigger.", report.SelectSingleNode("/Exceptions/Exception/Message").InnerText);
-            Assert.NotNull(report.SelectSingleNode("/Exceptions/Exception/AdditionalInformation/Item[@key='SystemReport']"));
-            Assert.NotNull(report.SelectSingleNode("/Exceptions/Exception/Assemblies/Assembly[starts-with(., 'Elrora.Shared,')]"));
-        }
+		[Fact]
+		public void SystemReportHoldsTheReportAndTheHandlersFiles()
+		{
+			string folder = Output("SystemReport");
+			if (Directory.Exists(folder))
+				Directory.Delete(folder, true);
+			AdditionalInfoEventHandler handler = delegate(object sender, AdditionalInfoEventArgs e)
+			{
+				SecurePackageFile file = new SecurePackageFile();
+				file.Path = "notes.txt";
+				file.Data = Encoding.UTF8.GetBytes("user notes");
+				e.Files.Add(file);
+			};
+			ExceptionManager.NeedAdditionalInfo += handler;
+			try
+			{
+				ExceptionManager.GenerateSystemReport();
+			}
+			finally
+			{
+				ExceptionManager.NeedAdditionalInfo -= handler;
+			}
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void ThrowInner()
-        {
-            throw new ArgumentException("inner");
-        }
+			Assert.Equal("user notes", File.ReadAllText(Path.Combine(folder, "notes.txt")));
+			XmlDocument report = new XmlDocument();
+			report.LoadXml(File.ReadAllText(Path.Combine(folder, "__Report.xml"), Encoding.UTF8));
+			Assert.Equal("System report trigger.", report.SelectSingleNode("/Exceptions/Exception/Message").InnerText);
+			Assert.NotNull(report.SelectSingleNode("/Exceptions/Exception/AdditionalInformation/Item[@key='SystemReport']"));
+			Assert.NotNull(report.SelectSingleNode("/Exceptions/Exception/Assemblies/Assembly[starts-with(., 'Elrora.Shared,')]"));
+		}
 
-        private static void ThrowOuter()
-        {
-            try
-            {
-                ThrowInner();
-            }
-            catch (Exception e)
-            {
-                throw new InvalidOperationException("outer", e);
-            }
-        }
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static void ThrowInner()
+		{
+			throw new ArgumentException("inner");
+		}
 
-        [Fact]
-        public void FormatExceptionGivesTheExceptionsText()
-        {
-            Exception ex = Assert.Throws<InvalidOperationException>(() => ThrowOuter());
+		private static void ThrowOuter()
+		{
+			try
+			{
+				ThrowInner();
+			}
+			catch (Exception e)
+			{
+				throw new InvalidOperationException("outer", e);
+			}
+		}
 
-            string plain = ExceptionManager.FormatException(ex, false);
-            Assert.StartsWith("InvalidOperationException: outer ---> ArgumentException: inner", plain);
-            Assert.Contains(ex.InnerException.StackTrace, plain);
-            Assert.EndsWith(ex.StackTrace, plain);
+		[Fact]
+		public void FormatExceptionGivesTheExceptionsText()
+		{
+			Exception ex = Assert.Throws<InvalidOperationException>(() => ThrowOuter());
 
-            string debug = ExceptionManager.FormatException(ex, true);
-            Assert.Contains("Tests.ExceptionManagerTests.ThrowInner()", debug);
-            Assert.DoesNotContain(ex.InnerException.StackTrace, debug);
-            Assert.EndsWith(ExceptionManager.FormatStackTrace(ex, true), debug);
-            Assert.Contains("Tests.ExceptionManagerTests.ThrowOuter()", ExceptionManager.FormatStackTrace(ex, true));
-        }
+			string plain = ExceptionManager.FormatException(ex, false);
+			Assert.StartsWith("InvalidOperationException: outer ---> ArgumentException: inner", plain);
+			Assert.Contains(ex.InnerException.StackTrace, plain);
+			Assert.EndsWith(ex.StackTrace, plain);
 
-        [Fact]
-        public void CreateRejectsAnUnknownAttributeOrProcessorType()
-        {
-            IConfigurationSectionHandler handler = (IConfigurationSectionHandler) Activator.CreateInstance(typeof(ExceptionManager), true);
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml("<exceptionManagement verbose='true' />");
-            Assert.Throws<ConfigurationErrorsException>(() => handler.Create(null, null, doc.DocumentElement));
-            doc.LoadXml("<exceptionManagement><processor type='NoSuchProcessor' /></exceptionManagement>");
-            Assert.Throws<ConfigurationErrorsException>(() => handler.Create(null, null, doc.DocumentElement));
-        }
-    }
+			string debug = ExceptionManager.FormatException(ex, true);
+			Assert.Contains("Tests.ExceptionManagerTests.ThrowInner()", debug);
+			Assert.DoesNotContain(ex.InnerException.StackTrace, debug);
+			Assert.EndsWith(ExceptionManager.FormatStackTrace(ex, true), debug);
+			Assert.Contains("Tests.ExceptionManagerTests.ThrowOuter()", ExceptionManager.FormatStackTrace(ex, true));
+		}
+
+		[Fact]
+		public void CreateRejectsAnUnknownAttributeOrProcessorType()
+		{
+			IConfigurationSectionHandler handler = (IConfigurationSectionHandler) Activator.CreateInstance(typeof(ExceptionManager), true);
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml("<exceptionManagement verbose='true' />");
+			Assert.Throws<ConfigurationErrorsException>(() => handler.Create(null, null, doc.DocumentElement));
+			doc.LoadXml("<exceptionManagement><processor type='NoSuchProcessor' /></exceptionManagement>");
+			Assert.Throws<ConfigurationErrorsException>(() => handler.Create(null, null, doc.DocumentElement));
+		}
+	}
 }

@@ -1,7 +1,7 @@
 namespace Elrora.Shared
 {
-    /// <summary>
-    /// Callback signature for ExceptionManager.NeedAdditionalInfo.
-    /// </summary>
-    public delegate void AdditionalInfoEventHandler(object sender, AdditionalInfoEventArgs e);
+	/// <summary>
+	/// Callback signature for ExceptionManager.NeedAdditionalInfo.
+	/// </summary>
+	public delegate void AdditionalInfoEventHandler(object sender, AdditionalInfoEventArgs e);
 }

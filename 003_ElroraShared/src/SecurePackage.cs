@@ -1,15 +1,15 @@
 namespace Elrora.Shared
 {
-    /// <summary>
-    /// The report package of an exception: the report and the files gathered with it.
-    /// </summary>
-    public class SecurePackage
-    {
-        private SecurePackageFileCollection _files = new SecurePackageFileCollection();
+	/// <summary>
+	/// The report package of an exception: the report and the files gathered with it.
+	/// </summary>
+	public class SecurePackage
+	{
+		private SecurePackageFileCollection _files = new SecurePackageFileCollection();
 
-        public SecurePackageFileCollection Files
-        {
-            get { return _files; }
-        }
-    }
+		public SecurePackageFileCollection Files
+		{
+			get { return _files; }
+		}
+	}
 }
