@@ -854,7 +854,7 @@ namespace Elrora.Shared {
 						processorSettings._configValues.Add( addNode.Name, addNode.Value.Trim() );
 					}
 
-					if (processorSettings._key == null)
+					if(processorSettings._key == null)
 						processorSettings._key = processorSettings._type.AssemblyQualifiedName;
 					settings._processors.Add(processorSettings._key, processorSettings);
 				}
