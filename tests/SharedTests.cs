@@ -121,6 +121,9 @@ namespace Elrora.Shared.Tests
 				Assert.Equal("Today", StringUtility.FormatDate(now));
 				Assert.Equal("Yesterday", StringUtility.FormatDate(now.AddDays(-1.5)));
 				Assert.Equal("Tomorrow", StringUtility.FormatDate(now.AddDays(1.5)));
+				Assert.Equal(now.AddDays(3).ToUniversalTime().ToString("dddd"), StringUtility.FormatDate(now.AddDays(3)));
+				Assert.Equal("Next " + now.AddDays(10).ToUniversalTime().ToString("dddd"), StringUtility.FormatDate(now.AddDays(10)));
+				Assert.Equal("Next Month", StringUtility.FormatDate(now.AddDays(20)));
 				Assert.Equal("Last Month", StringUtility.FormatDate(now.AddDays(-20)));
 				bool shortDuration = true;
 				DateTime late = new DateTime(2020, 1, 1, 23, 0, 0, DateTimeKind.Utc);

@@ -40,7 +40,7 @@ namespace Elrora.Shared.Tests
 		public void GetResource_takes_the_first_address_that_works_and_caches_it()
 		{
 			string missing = new Uri(Path.Combine(Path.GetTempPath(), "no-such-file.png")).ToString();
-			string addresses = missing + "|" + Dot;
+			string addresses = "not a uri|" + missing + "|" + Dot;
 			string cache = CacheFile(addresses);
 			File.Delete(cache);
 			try
@@ -52,7 +52,8 @@ namespace Elrora.Shared.Tests
 				Assert.Equal(png, File.ReadAllBytes(cache));
 
 				File.WriteAllBytes(cache, new byte[] { 1, 2 });
-				Assert.Equal(new byte[] { 1, 2 }, ReadAll(Toolbox.GetResource(addresses)));
+				Assert.Equal(new byte[] { 1, 2 }, ReadAll(Toolbox.GetResource(addresses, out address, TimeSpan.FromMinutes(1))));
+				Assert.Equal(png, ReadAll(Toolbox.GetResource(addresses)));
 			}
 			finally
 			{

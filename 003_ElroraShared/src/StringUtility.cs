@@ -181,13 +181,13 @@ namespace Elrora.Shared {
 			}
 			if(shortDuration)
 			{
-				if(days < -32.0)
+				if(days <= -14.0)
 					return "Next Month";
-				if(days < -14.0)
+				if(days <= -7.0)
 					return string.Format(provider, "Next {0:dddd}", date);
-				if(days < -7.0)
+				if(days <= -2.0)
 					return date.ToString("dddd", provider);
-				if(days < -1.0)
+				if(days <= -1.0)
 					return "Tomorrow";
 				// Anything within one day either side counts as today.
 				if(days < 1.0)

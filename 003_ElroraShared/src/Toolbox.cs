@@ -223,10 +223,9 @@ namespace Elrora.Shared
 			try
 			{
 				// The cache file is named from the string hash of the whole address list. An
-				// existing file is returned without checking its age, so cachePeriod only decides
-				// whether to write the file.
+				// existing file is returned while it is younger than cachePeriod.
 				string tempFile = Path.Combine(Path.GetTempPath(), addresses.GetHashCode().ToString("X") + ".tmp");
-				if(File.Exists(tempFile))
+				if(File.Exists(tempFile) && DateTime.UtcNow - File.GetLastWriteTimeUtc(tempFile) < cachePeriod)
 				{
 					try
 					{
@@ -240,11 +239,10 @@ namespace Elrora.Shared
 				// skipped, and the first that yields a stream wins.
 				foreach(string a in addresses.Split(delim))
 				{
-					u = new Uri(a);
-
 					Stream s = null;
 					try
 					{					
+						u = new Uri(a);
 						// "asmres" addresses are served from embedded assembly resources; every
 						// other scheme goes through WebRequest with a 5 second timeout.
 						if(string.Compare(u.Scheme, "asmres", true) == 0)
@@ -282,11 +280,6 @@ namespace Elrora.Shared
 									{
 										file.Write(buf, 0, read);
 										mem.Write(buf, 0, read);
-										// A short read ends the copy, so a stream that returns
-										// fewer than 4096 bytes before its end is cached and
-										// returned truncated.
-										if(read < bufSize)
-											break;
 										read = s.Read(buf, 0, buf.Length);
 									}
 								}
