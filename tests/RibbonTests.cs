@@ -246,6 +246,12 @@ public class RibbonTests
 			names.Add( entry.Name );
 		Assert.Equal( new[] { "Caption", "IsMinimized", "Tabs" }, names );
 
+		ribbon.ContextualTabGroups.Add( new ContextualTabGroup() );
+		ribbon.ApplicationMenu.Visible = false;
+		ribbon.QuickAccessToolbar.Visible = DefaultableBoolean.True;
+		ribbon.GroupSettings.CollapsedAppearance.BackColor = Color.Red;
+		ribbon.Appearances.Add( new Infragistics.Win.Appearance { ForeColor = Color.Blue } );
+
 		BinaryFormatter formatter = new BinaryFormatter();
 		MemoryStream stream = new MemoryStream();
 		formatter.Serialize( stream, ribbon );
@@ -255,9 +261,45 @@ public class RibbonTests
 		copy.SubObjectPropChanged += changes.Add;
 
 		copy.Tabs.Single().Groups.Single().Settings.CollapsedAppearance.BackColor = Color.Red;
+		copy.ContextualTabGroups.Single().GroupSettings.Appearance.BackColor = Color.Red;
+		copy.ApplicationMenu.Visible = true;
+		copy.QuickAccessToolbar.Visible = DefaultableBoolean.False;
+		copy.GroupSettings.CollapsedAppearance.BackColor = Color.Green;
+		copy.Appearances.Single().ForeColor = Color.Red;
 
 		Assert.Equal( "Home", copy.Caption );
-		Assert.Equal( PropertyIds.Tabs, changes.Single().PropId );
+		Assert.Equal( new System.Enum[] { PropertyIds.Tabs, PropertyIds.ContextualTabGroups, PropertyIds.ApplicationMenu, PropertyIds.QuickAccessToolbar, PropertyIds.GroupSettings, PropertyIds.Appearance },
+			changes.Select( change => change.PropId ) );
+	}
+
+	[Fact]
+	public void TheContainersCaptionAndSizeRedrawTheCaptionLayOutTheDockAreaAndCollapseTheRibbon()
+	{
+		Ribbon ribbon = this.manager.Ribbon;
+		using ( Form form = new Form { Text = "One", Size = new Size( 400, 300 ) } )
+		{
+			this.manager.BeginInit();
+			this.manager.DockWithinContainer = form;
+			ribbon.AutoCollapseThresholdHorizontal = 600;
+			this.manager.EndInit();
+			form.Show();
+			Assert.True( ribbon.isAutoCollapsed );
+
+			int layouts = 0;
+			Rectangle redrawn = Rectangle.Empty;
+			form.Layout += delegate { layouts++; };
+			form.Invalidated += ( sender, e ) => redrawn = e.InvalidRect;
+			form.Text = "Two";
+			Assert.Equal( 0, layouts );
+			Assert.Equal( new Rectangle( 0, 0, form.Width, ribbon.Metrics.CaptionAreaHeight ), redrawn );
+			form.Text = "Two\nlines\nhigh";
+			Assert.Equal( 1, layouts );
+
+			form.Width = 700;
+			Assert.False( ribbon.isAutoCollapsed );
+			ribbon.AutoCollapseThresholdHorizontal = 800;
+			Assert.True( ribbon.isAutoCollapsed );
+		}
 	}
 
 	[Fact]

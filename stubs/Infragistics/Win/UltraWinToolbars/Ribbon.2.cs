@@ -30,7 +30,7 @@ namespace Infragistics.Win.UltraWinToolbars
 		private RibbonTab selectedTab;
 		private RibbonTabSettings tabSettings;
 		private bool visible;
-		private bool isAutoCollapsed;
+		internal bool isAutoCollapsed;
 		private RibbonMetrics metrics;
 		private AccessibleObject ribbonCaptionAreaAccessibilityObject;
 		private AccessibleObject ribbonCaptionMinimizeButtonAccessibilityObject;
@@ -359,6 +359,11 @@ namespace Infragistics.Win.UltraWinToolbars
 				this.VerifyFormCaption();
 				this.VerifyAutoCollapseState();
 			}
+		}
+
+		internal void OnEndInit()
+		{
+			this.VerifyAutoCollapseState();
 		}
 
 		private void OnDockWithinContainerTextChanged( object sender, System.EventArgs e )

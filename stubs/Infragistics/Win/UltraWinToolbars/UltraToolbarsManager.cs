@@ -86,10 +86,11 @@ namespace Infragistics.Win.UltraWinToolbars
 			this.initializing = true;
 		}
 
-		/// <summary>Ends the initialization.</summary>
+		/// <summary>Ends the initialization: the ribbon collapses or not for the container's size.</summary>
 		public void EndInit()
 		{
 			this.initializing = false;
+			this.Ribbon.OnEndInit();
 		}
 
 		/// <summary>
