@@ -299,6 +299,10 @@ public class RibbonTests
 			Assert.False( ribbon.isAutoCollapsed );
 			ribbon.AutoCollapseThresholdHorizontal = 800;
 			Assert.True( ribbon.isAutoCollapsed );
+			ribbon.AutoCollapseThresholdHorizontal = 500;
+			Assert.False( ribbon.isAutoCollapsed );
+			form.Width = 450;
+			Assert.True( ribbon.isAutoCollapsed );
 		}
 	}
 
