@@ -1,6 +1,10 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -58,6 +62,49 @@ namespace Elrora.Shared.Tests
 			finally
 			{
 				File.Delete(cache);
+			}
+		}
+
+		[Fact]
+		public void GetResource_with_a_cache_period_frees_the_connection_for_the_next_fetch()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			Thread server = new Thread(() =>
+			{
+				try
+				{
+					while(true)
+						using(TcpClient client = listener.AcceptTcpClient())
+						{
+							NetworkStream net = client.GetStream();
+							StreamReader reader = new StreamReader(net);
+							string request = reader.ReadLine();
+							while(!string.IsNullOrEmpty(reader.ReadLine())) {}
+							byte[] body = Encoding.ASCII.GetBytes(request.Split(' ')[1]);
+							byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\n\r\n");
+							net.Write(head, 0, head.Length);
+							net.Write(body, 0, body.Length);
+						}
+				}
+				catch(Exception) {} // the listener was stopped
+			});
+			server.IsBackground = true;
+			server.Start();
+			string root = "http://localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+			try
+			{
+				foreach(string name in new string[] { "/a.txt", "/b.txt", "/c.txt" })
+				{
+					File.Delete(CacheFile(root + name));
+					string address;
+					Assert.Equal(name, Encoding.ASCII.GetString(ReadAll(Toolbox.GetResource(root + name, out address, TimeSpan.FromMinutes(1)))));
+					File.Delete(CacheFile(root + name));
+				}
+			}
+			finally
+			{
+				listener.Stop();
 			}
 		}
 

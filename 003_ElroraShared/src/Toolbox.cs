@@ -287,6 +287,7 @@ namespace Elrora.Shared
 								{
 									if(file != null)
 										file.Dispose();
+									s.Close();
 								}
 								mem.Seek(0, SeekOrigin.Begin);
 								return mem;
