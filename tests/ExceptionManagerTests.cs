@@ -7,6 +7,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Web;
 using System.Xml;
 using Elrora.Shared;
 using Xunit;
@@ -120,6 +121,15 @@ namespace Tests
 			info.Add("Order", id);
 			ExceptionManager.Process(new InvalidOperationException("first " + id), true);
 			ExceptionManager.Process(new InvalidOperationException("second " + id, new ArgumentException("inner " + id)), true, info);
+			HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/login", "user=bob&password=hunter2"), new HttpResponse(TextWriter.Null));
+			try
+			{
+				ExceptionManager.Process(new InvalidOperationException("web " + id), true);
+			}
+			finally
+			{
+				HttpContext.Current = null;
+			}
 
 			XmlDocument log = new XmlDocument();
 			log.Load(file);
@@ -128,6 +138,9 @@ namespace Tests
 			Assert.Equal("System.ArgumentException", second.SelectSingleNode("Exception/@type").Value);
 			Assert.Equal("inner " + id, second.SelectSingleNode("Exception/Message").InnerText);
 			Assert.Equal(id, second.SelectSingleNode("AdditionalInformation/Item[@key='Order']/@value").Value);
+			XmlNode web = log.SelectSingleNode("/Exceptions/Exception[Message='web " + id + "']/AdditionalInformation");
+			Assert.Equal("bob", web.SelectSingleNode("Item[@key='Web.Query.user']/@value").Value);
+			Assert.Equal("********", web.SelectSingleNode("Item[@key='Web.Query.password']/@value").Value);
 		}
 
 		[Fact]
@@ -155,7 +168,7 @@ namespace Tests
 
 			Assert.Equal("user notes", File.ReadAllText(Path.Combine(folder, "notes.txt")));
 			XmlDocument report = new XmlDocument();
-			report.LoadXml(File.ReadAllText(Path.Combine(folder, "__Report.xml"), Encoding.UTF8));
+			report.Load(Path.Combine(folder, "__Report.xml"));
 			Assert.Equal("System report trigger.", report.SelectSingleNode("/Exceptions/Exception/Message").InnerText);
 			Assert.NotNull(report.SelectSingleNode("/Exceptions/Exception/AdditionalInformation/Item[@key='SystemReport']"));
 			Assert.NotNull(report.SelectSingleNode("/Exceptions/Exception/Assemblies/Assembly[starts-with(., 'Elrora.Shared,')]"));

@@ -16,6 +16,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace Elrora.Shared {
 
@@ -163,11 +164,11 @@ namespace Elrora.Shared {
 					CopyNVC( "Web.Query.", current.Request.QueryString, additionalInformation );
 
 					foreach( string key in current.Request.Cookies ) {
-						additionalInformation.Add( "Web.Cookies." + key, current.Request.Cookies[key].Value );
+						additionalInformation.Add( "Web.Cookies." + key, Mask( key, current.Request.Cookies[key].Value ));
 					}
 					if( current.Session != null ) {
 						foreach( string key in current.Session ) {
-							additionalInformation.Add( "Web.Session." + key, (current.Session[key] == null) ? null : current.Session[key].ToString());
+							additionalInformation.Add( "Web.Session." + key, (current.Session[key] == null) ? null : Mask( key, current.Session[key].ToString()));
 						}
 					}
 					foreach(DictionaryEntry o in current.Items) {
@@ -246,8 +247,9 @@ namespace Elrora.Shared {
 						try {
 							SecurePackageFile file = new SecurePackageFile();
 							file.Path = "Screenshot.png";
-							using (MemoryStream screenshot = new MemoryStream()) {
-								GetScreenShot().Save(screenshot, ImageFormat.Png);
+							using (MemoryStream screenshot = new MemoryStream())
+							using (Bitmap image = GetScreenShot()) {
+								image.Save(screenshot, ImageFormat.Png);
 								file.Data = screenshot.ToArray();
 							}
 							securePackage.Files.Add( file );
@@ -287,9 +289,17 @@ namespace Elrora.Shared {
 		private static void CopyNVC( string prefix, NameValueCollection src, NameValueCollection dst ) {
 			foreach(string key1 in src.AllKeys ) {
 				foreach(string value1 in src.GetValues(key1)) {
-					dst.Add( prefix + key1, value1 );
+					dst.Add( prefix + key1, Mask( key1, value1 ));
 				}
 			}
+		}
+
+		// Passwords, session and sign-in cookies, and the headers and server variables that carry
+		// them are known by their names; their values are kept out of reports and logs.
+		private static readonly Regex _secretName = new Regex( "pass|pwd|secret|token|auth|session|cookie|^all_(http|raw)$", RegexOptions.IgnoreCase );
+
+		private static string Mask( string key, string value ) {
+			return (key != null && _secretName.IsMatch( key )) ? "********" : value;
 		}
 
 		public static void GenerateSystemReport() {
@@ -313,7 +323,8 @@ namespace Elrora.Shared {
 			XmlNode node = ExceptionManager.MakeXmlForException( null, exception, additionalInformation, true );
 			string str = ExceptionManager.MakeXmlString( node );
 
-			file.Data = Encoding.UTF8.GetBytes( str );
+			// The bytes are UTF-16, as the document's declaration says.
+			file.Data = Encoding.Unicode.GetBytes( str );
 
 			return pkg;
 		}
