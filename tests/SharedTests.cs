@@ -65,6 +65,7 @@ namespace Elrora.Shared.Tests
 				TypeHelper.GetNonVersionedAssemblyQualifiedName(typeof(TriBool)));
 			Assert.Same(typeof(TriBool).Assembly, TypeHelper.FindAssembly("elrora.shared", false, null, null));
 			Assert.Same(typeof(TriBool), TypeHelper.FindType("TriBool, Elrora.Shared", false, "Elrora.Shared"));
+			Assert.Same(typeof(TriBool), TypeHelper.FindType("TriBool, Elrora.Shared", true, "Elrora.Shared"));
 		}
 
 		[Fact]
@@ -154,6 +155,7 @@ namespace Elrora.Shared.Tests
 			string nl = Environment.NewLine;
 			Assert.Equal("a&b" + nl + nl + "line" + nl + "A(C) &foo;",
 				StringUtility.TranslateHtml("<p>a&amp;b</p>\r\nline<BR>&#65;&copy; &foo;"));
+			Assert.Equal("&#x41; &#; &#-1;", StringUtility.TranslateHtml("&#x41; &#; &#-1;"));
 		}
 
 		[Fact]
@@ -194,6 +196,12 @@ namespace Elrora.Shared.Tests
 				Assert.Equal("Localized title", title.Text);
 				Assert.Equal("Missing", missing.Text);
 				Assert.Equal("plain", plain.Text);
+			}
+			using(Label own = new Label())
+			{
+				own.Text = "#Title";
+				resources.LocalizeControl(own, false, false);
+				Assert.Equal("Localized title", own.Text);
 			}
 		}
 

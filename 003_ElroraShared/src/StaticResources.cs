@@ -70,8 +70,13 @@ namespace Elrora.Shared  {
 			if(_resourceName == null)
 				throw new ArgumentNullException("this.ResourceName");
 
-			// Skipping one frame makes frame 0 the method that called GetString.
+			// Skipping one frame, and then the frames of this class's own methods such as
+			// LocalizeControl, makes frame 0 the method that called into this class.
 			StackTrace trace = new StackTrace(1, false);
+			int skip = 1;
+			while(skip <= trace.FrameCount && trace.GetFrame(skip - 1).GetMethod().DeclaringType == typeof(StaticResources))
+				skip++;
+			trace = new StackTrace(skip, false);
 			// Without inherit, only the immediate caller's assembly is searched.
 			int max = inherit ? trace.FrameCount : 1;
 

@@ -508,9 +508,11 @@ namespace Elrora.Shared {
 					}
 					default:
 						if(matchVal.StartsWith("&#")) {
-							// Only decimal numeric entities are handled: "&#65;" gives "A".
-							int match2 = Convert.ToInt32(matchVal.Substring(2, matchVal.Length - 3), 10);
-							return new string(Convert.ToChar(match2), 1);
+							// Only decimal numeric entities are handled: "&#65;" gives "A". Any other,
+							// such as "&#x41;" or "&#;", is left as written.
+							int match2;
+							if(int.TryParse(matchVal.Substring(2, matchVal.Length - 3), NumberStyles.None, CultureInfo.InvariantCulture, out match2))
+								return new string(Convert.ToChar(match2), 1);
 						}
 						break;
                 }

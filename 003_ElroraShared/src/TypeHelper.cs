@@ -113,7 +113,7 @@ namespace Elrora.Shared
 
 						try
 						{
-							asmname = System.Text.RegularExpressions.Regex.Replace(asmname,@",\s*Version\s?=\s?[0-9\.]*\s*",",");
+							asmname = System.Text.RegularExpressions.Regex.Replace(asmname,@",\s*Version\s?=\s?[0-9\.]*\s*",String.Empty);
 							asm = Assembly.Load(asmname);
 						}
 						catch
@@ -148,7 +148,8 @@ namespace Elrora.Shared
 
 					if(asm!=null)
 					{
-						t = asm.GetType(fullname,throwOnError,true);
+						// The first lookup doesn't throw, so the default namespace is still tried.
+						t = asm.GetType(fullname,false,true);
 
 						if(t==null && defaultNamespace!=null)
 							t = asm.GetType(defaultNamespace+fullname,throwOnError,true);
@@ -199,17 +200,22 @@ namespace Elrora.Shared
 			if(!System.IO.File.Exists(path))
 				throw new System.IO.FileNotFoundException(null,path);
 
-			// The handler returns null, so it adds no resolution. It is removed afterwards, but
-			// not if LoadFrom or GetTypes throws.
+			// The handler returns null, so it adds no resolution. It is removed afterwards, also
+			// when LoadFrom or GetTypes throws.
 			AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(GetTypes_AssemblyResolve);
-			Assembly a = Assembly.LoadFrom(path);
+			try
+			{
+				Assembly a = Assembly.LoadFrom(path);
 
-			_searchFolder = System.IO.Path.GetDirectoryName(path);
+				_searchFolder = System.IO.Path.GetDirectoryName(path);
 
-			Type[] types = a.GetTypes();
-
-			AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(GetTypes_AssemblyResolve);
-			return types;
+				Type[] types = a.GetTypes();
+				return types;
+			}
+			finally
+			{
+				AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(GetTypes_AssemblyResolve);
+			}
 		}
 
 		private static Assembly GetTypes_AssemblyResolve(object sender, ResolveEventArgs args)
@@ -471,11 +477,10 @@ namespace Elrora.Shared
 			// correctly for referenced assemblies
 			try
 			{
-				// The context is never disposed, so every call leaves its resolver attached to the
-				// current domain. Exceptions from GetTypes are swallowed, and the assembly is
-				// returned anyway.
-				new LoadContext(path);
-				o.GetTypes();
+				// The context's resolver is attached only while the types load. Exceptions from
+				// GetTypes are swallowed, and the assembly is returned anyway.
+				using(new LoadContext(path))
+					o.GetTypes();
 			}
 			catch
 			{
