@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -84,7 +85,10 @@ namespace Elrora.Shared.Tests
 							byte[] body = Encoding.ASCII.GetBytes(request.Split(' ')[1]);
 							byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\n\r\n");
 							net.Write(head, 0, head.Length);
-							net.Write(body, 0, body.Length);
+							// The body comes in two parts, so the first read is short.
+							net.Write(body, 0, 1);
+							Thread.Sleep(100);
+							net.Write(body, 1, body.Length - 1);
 						}
 				}
 				catch(Exception) {} // the listener was stopped
@@ -134,6 +138,17 @@ namespace Elrora.Shared.Tests
 		public void UrlEncode_escapes_reserved_and_wide_characters()
 		{
 			Assert.Equal("a%20b%3Ac%2F%28d%29%2B%2C%E9~", Toolbox.UrlEncode("a b:c/(d)+,\u00e9~"));
+			Assert.Equal("%u20AC%7F%80", Toolbox.UrlEncode("\u20ac\u007f\u0080"));
+		}
+
+		[Fact]
+		public void OpenUrl_gives_up_quietly_when_no_program_opens_the_address()
+		{
+			// The browser thread's own method, run here, where a throw fails the test instead of
+			// ending the process.
+			Type helper = typeof(Toolbox).GetNestedType("BrowserHelper", BindingFlags.NonPublic);
+			object browser = Activator.CreateInstance(helper, "nosuchscheme://x", false);
+			helper.GetMethod("ShowThread", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(browser, null);
 		}
 
 		[Fact]

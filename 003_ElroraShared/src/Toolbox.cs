@@ -103,8 +103,15 @@ namespace Elrora.Shared
 				}
 				catch(Exception)
 				{
-					// Any failure in the handler lookup falls back to shell-executing the address.
-					Process.Start(_url);
+					// Any failure in the handler lookup falls back to shell-executing the address; when
+					// that fails too, nothing opens.
+					try
+					{
+						Process.Start(_url);
+					}
+					catch(Exception)
+					{
+					}
 				}
 			}
 		}
@@ -115,12 +122,13 @@ namespace Elrora.Shared
 			
 			foreach(char c in value)
 			{
-				// Control characters, codes above 128 and the listed punctuation become %XX using
-				// the UTF-16 code unit in hex. For example, ' ' becomes %20 and ':' becomes %3A.
-				if(c < 32 || c > 128 || c == '(' || c == ')' || c == '/' || c == ' ' || c == '+' || c == ',' || c == ':')
+				// Control characters, codes from DEL (127) up and the listed punctuation become %XX,
+				// or %uXXXX above 255, using the UTF-16 code unit in hex. For example, ' ' becomes
+				// %20, ':' becomes %3A and '\u20AC' becomes %u20AC.
+				if(c < 32 || c > 126 || c == '(' || c == ')' || c == '/' || c == ' ' || c == '+' || c == ',' || c == ':')
 				{
 					buffer.Append('%');
-					buffer.AppendFormat(CultureInfo.InvariantCulture, "{0:X2}", (int)c);
+					buffer.AppendFormat(CultureInfo.InvariantCulture, c > 255 ? "u{0:X4}" : "{0:X2}", (int)c);
 				}
 				else
 				{
@@ -134,8 +142,8 @@ namespace Elrora.Shared
 		public static Image GetImage(Uri address)
 		{
 			string scheme = address.Scheme.ToLower();
-			// The resource stream is closed before the image is copied. The Bitmap copy lets the
-			// image outlive the stream that Image.FromStream depends on.
+			// The resource stream is closed once the image is copied, since Image.FromStream may
+			// still read from it. The Bitmap copy lets the image outlive the stream.
 			Stream s = null;
 			try
 			{
@@ -149,8 +157,6 @@ namespace Elrora.Shared
 				if(img == null)
 					return null;
 
-				s.Dispose();
-				s = null;
 				try
 				{
 					Bitmap bmp = new Bitmap(img, img.Size);
@@ -159,6 +165,8 @@ namespace Elrora.Shared
 				finally
 				{
 					img.Dispose();
+					s.Dispose();
+					s = null;
 				}
 			}
 			catch(Exception)
@@ -179,7 +187,8 @@ namespace Elrora.Shared
 				StringBuilder buffer = new StringBuilder(originalName);
 
 				// A space is inserted before an uppercase letter and before the first digit of a
-				// run. The index skips past the inserted space and the current character.
+				// run. The index skips past the inserted space, and the loop past the current
+				// character.
 				for(int i = 1; i < buffer.Length; i++)
 				{
 					bool space = char.IsUpper(buffer[i]);
@@ -191,7 +200,7 @@ namespace Elrora.Shared
 						if(!titleCase)
 							buffer[i] = char.ToLower(buffer[i]);
 						buffer.Insert(i, ' ');
-						i += 2;
+						i++;
 					}
 				}
 
@@ -267,11 +276,12 @@ namespace Elrora.Shared
 					{
 						if(cachePeriod != TimeSpan.Zero)
 						{
+							FileStream file = null;
 							try
 							{
 								MemoryStream mem = new MemoryStream();
 								const int bufSize = 4096;
-								FileStream file = File.Open(tempFile, FileMode.Create);
+								file = File.Open(tempFile, FileMode.Create);
 								try
 								{
 									byte[] buf = new byte[bufSize];
@@ -294,6 +304,13 @@ namespace Elrora.Shared
 							}
 							catch
 							{
+								// A copy that failed partway leaves neither the stream nor the cache
+								// file whole, so the file is dropped and the address skipped.
+								if(file != null)
+								{
+									File.Delete(tempFile);
+									continue;
+								}
 							}
 						}
 
@@ -694,16 +711,17 @@ namespace Elrora.Shared
 			
 			this.SetBounds(0, 0, bmp.Width, bmp.Height, BoundsSpecified.Size);
 			
-			IntPtr screenDc = IntPtr.Zero, memDc = IntPtr.Zero, hBitmap = IntPtr.Zero;
+			IntPtr screenDc = IntPtr.Zero, memDc = IntPtr.Zero, hBitmap = IntPtr.Zero, oldBitmap = IntPtr.Zero;
 			try
 			{
 				_theBitmap = bmp;
 				screenDc = GetDC(IntPtr.Zero);
 				memDc = CreateCompatibleDC(screenDc);
 				// The HBITMAP and the DCs are released in the finally block on every path,
-				// including when UpdateLayeredWindow fails.
-				hBitmap = bmp.GetHbitmap(Color.Black);
-				SelectObject(memDc, hBitmap);
+				// including when UpdateLayeredWindow fails. A transparent background colour keeps
+				// the bitmap's alpha.
+				hBitmap = bmp.GetHbitmap(Color.FromArgb(0));
+				oldBitmap = SelectObject(memDc, hBitmap);
 
 				Point topLoc = new Point(this.Left, this.Top);
 				Point srcLoc = new Point(0, 0);
@@ -721,6 +739,11 @@ namespace Elrora.Shared
 			}
 			finally
 			{
+				// The bitmap is selected out of the memory DC first, since a selected bitmap can't
+				// be deleted.
+				if(oldBitmap != IntPtr.Zero)
+					SelectObject(memDc, oldBitmap);
+
 				if(hBitmap != IntPtr.Zero)
 					DeleteObject(hBitmap);
 
@@ -954,12 +977,12 @@ namespace Elrora.Shared
 			base.OnMouseMove (e);
 			if(_mouseDown)
 			{
-				// While dragging, the host form is moved to the form's position before the form
+				// While dragging, the host form is moved to the form's position after the form
 				// itself moves, so the two stay aligned.
-				if(_hostForm != null)
-					_hostForm.SetBounds(this.Left, this.Top, -1, -1, BoundsSpecified.Location);
 				this.SetBounds(this.Left + (e.X - _firstClick.X), this.Top + (e.Y - _firstClick.Y), -1, 
 					-1,  BoundsSpecified.Location);
+				if(_hostForm != null)
+					_hostForm.SetBounds(this.Left, this.Top, -1, -1, BoundsSpecified.Location);
 			}
 		}
 
