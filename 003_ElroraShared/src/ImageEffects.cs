@@ -1255,6 +1255,7 @@ namespace Elrora.Shared
 				}
 			}
 
+			using(fmt)
 			using(SolidBrush foreBrush = new SolidBrush(color))
 			{
 				ImageEffects.DrawStringWithShadow(g, text, font, foreBrush, bounds, shadow, fmt);

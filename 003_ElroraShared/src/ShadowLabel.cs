@@ -209,10 +209,11 @@ namespace Elrora.Shared
 				if (!bHorizontalAlignment)
 				{
 					 // A negative offset casts the shadow to the left, so the text moves right by
-					 // that amount to keep the shadow inside the control.
+					 // that amount to keep the shadow inside the control; below, only a positive
+					 // offset shrinks the room left for the blur.
 					 if (DropShadow.OffsetX < 0)
 						rctContentBounds.X -= DropShadow.OffsetX;
-					rctContentBounds.X += Math.Max(0, DropShadow.Size/2 - DropShadow.OffsetX);
+					rctContentBounds.X += Math.Max(0, DropShadow.Size/2 - Math.Max(0, DropShadow.OffsetX));
 					// Width loses whatever X gained, so the right edge stays at the original width
 					// before the right-side inset is taken off.
 					rctContentBounds.Width -= rctContentBounds.X; // jump back to orig X
@@ -222,7 +223,7 @@ namespace Elrora.Shared
 				{
 					if (DropShadow.OffsetY < 0)
 						rctContentBounds.Y -= DropShadow.OffsetY;
-					rctContentBounds.Y += Math.Max(0, DropShadow.Size/2 - DropShadow.OffsetY);
+					rctContentBounds.Y += Math.Max(0, DropShadow.Size/2 - Math.Max(0, DropShadow.OffsetY));
 					rctContentBounds.Height -= rctContentBounds.Y; // jump back to orig Y
 					rctContentBounds.Height -= Math.Max(0, DropShadow.Size/2 + DropShadow.OffsetY);
 				}

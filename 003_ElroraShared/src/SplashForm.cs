@@ -195,6 +195,7 @@ namespace Elrora.Shared {
 			IntPtr screenDc = IntPtr.Zero;
 			IntPtr memoryDc = IntPtr.Zero;
 			IntPtr hBitmap = IntPtr.Zero;
+			IntPtr oldBitmap = IntPtr.Zero;
 
 			try
 			{
@@ -203,9 +204,10 @@ namespace Elrora.Shared {
 
 				screenDc = GetDC (IntPtr.Zero);
 				memoryDc = CreateCompatibleDC(screenDc);
-				// GetHbitmap creates a new GDI bitmap that the finally block must delete.
-				hBitmap = bmp.GetHbitmap(Color.Black);
-				SelectObject(memoryDc, hBitmap);
+				// GetHbitmap creates a new GDI bitmap that the finally block must delete. A
+				// transparent background colour keeps the bitmap's alpha.
+				hBitmap = bmp.GetHbitmap(Color.FromArgb(0));
+				oldBitmap = SelectObject(memoryDc, hBitmap);
 
 				Point pos = new Point(this.Left, this.Top);
 				Point zero = new Point(0, 0);
@@ -226,13 +228,16 @@ namespace Elrora.Shared {
 			finally
 			{
 				// Each handle is released only if it was obtained, so an early failure in the try
-				// block does not free an invalid handle.
+				// block does not free an invalid handle. The bitmap is selected out of the memory DC
+				// first, since a selected bitmap can't be deleted.
+				if(oldBitmap != IntPtr.Zero)
+					SelectObject(memoryDc, oldBitmap);
 				if(hBitmap != IntPtr.Zero)
 					DeleteObject(hBitmap);
 				if(memoryDc != IntPtr.Zero)
 					DeleteDC(memoryDc);
 				if(screenDc != IntPtr.Zero)
-					ReleaseDC(this.Handle, screenDc);
+					ReleaseDC(IntPtr.Zero, screenDc);
 			}
 
 			this.ResumeLayout();
@@ -276,8 +281,9 @@ namespace Elrora.Shared {
 			{
 				Form = new SplashForm();
 				// When fading, the form starts fully transparent, so the first tick shows opacity
-				// 8.
+				// 8. Otherwise it starts opaque, and the first tick only raises FadeIn.
 				Form.UseBitmap(_bmp, _doFade ? 0 : 255);
+				Form._opacity = _doFade ? 0 : 255;
 				// The form runs its own message loop on this thread, which owns it; other threads
 				// must marshal calls onto it.
 				Application.Run(Form);
