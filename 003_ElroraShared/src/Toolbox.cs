@@ -165,8 +165,6 @@ namespace Elrora.Shared
 				finally
 				{
 					img.Dispose();
-					s.Dispose();
-					s = null;
 				}
 			}
 			catch(Exception)
