@@ -1,5 +1,5 @@
 // Stand-in for part of a third-party toolbar library that no registry serves: the rest of class
-// Ribbon, whose other part is 002_InfragisticsWinUltraWinToolbars/src/Ribbon.cs. Only the members
+// Ribbon, whose other part is Infragistics.Win.UltraWinToolbars/src/Ribbon.cs. Only the members
 // that part calls, and the properties that set what it writes, written from those callers. The
 // ribbon's drawing and layout are not rebuilt: they stand in as redrawing the container.
 namespace Infragistics.Win.UltraWinToolbars
