@@ -28,7 +28,7 @@ namespace Infragistics.Win.UltraWinToolbars
 
         // Default gradient style of a collapsed group button in the Office2007 style.
         //
-        private const Infragistics.Win.GradientStyle CollapsedGroupButtonGradientStyle = (Infragistics.Win.GradientStyle)11;
+        private const Infragistics.Win.GradientStyle CollapsedGroupButtonGradientStyle = Infragistics.Win.GradientStyle.Glass;
 
         #endregion // Constants
 
@@ -363,7 +363,7 @@ namespace Infragistics.Win.UltraWinToolbars
             }
 
             // GradientStyle
-            if ( ( ( long ) requestedProps & ( long ) AppearancePropFlags.BackGradientStyle ) == ( long ) AppearancePropFlags.BackGradientStyle
+            if ( ( requestedProps & AppearancePropFlags.BackGradientStyle ) == AppearancePropFlags.BackGradientStyle
                 && !appearance.HasPropertyBeenSet( AppearancePropFlags.BackGradientStyle ) )
             {
 				// A vertical gradient runs from BackColor to BackColor2, so BackColor is the start
@@ -401,7 +401,7 @@ namespace Infragistics.Win.UltraWinToolbars
             RibbonGroupSettings tabSettings = tab != null && tab.HasGroupSettings ? tab.GroupSettings : null;
             RibbonGroupSettings tabGroupSettings = contextualTabGroup != null && contextualTabGroup.HasGroupSettings
                 ? contextualTabGroup.GroupSettings : null;
-            RibbonGroupSettings toolbarsMangerGroupSettings = this.HasGroupSettings ? this.GroupSettings : null;
+            RibbonGroupSettings ribbonSettings = this.HasGroupSettings ? this.GroupSettings : null;
 
             Infragistics.Win.AppStyling.ResolutionOrderInfo resOrder = Infragistics.Win.AppStyling.StyleUtils.GetResolutionOrder( this.ToolbarsManager );
 
@@ -413,7 +413,7 @@ namespace Infragistics.Win.UltraWinToolbars
                     groupSettings,
                     tabSettings,
                     tabGroupSettings,
-                    toolbarsMangerGroupSettings,
+                    ribbonSettings,
                     ids[i], 
                     role,
                     states[i],
@@ -440,8 +440,8 @@ namespace Infragistics.Win.UltraWinToolbars
 
                     requestedProps = requestedProps | savedPropFlags;
 
-                    if ( toolbarsMangerGroupSettings != null && toolbarsMangerGroupSettings.HasAppearance )
-                        toolbarsMangerGroupSettings.Appearance.MergeData( ref appearance, ref requestedProps );
+                    if ( ribbonSettings != null && ribbonSettings.HasAppearance )
+                        ribbonSettings.Appearance.MergeData( ref appearance, ref requestedProps );
                 }
 
                 if ( resOrder.UseStyleAfter && role != null )
