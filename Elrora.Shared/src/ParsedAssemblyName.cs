@@ -79,8 +79,7 @@ namespace Elrora.Shared
 				byte[] b = new byte[8];
 				for(int i=0;i<this.PublicKeyToken.Length;i+=2)
 				{
-					byte v = (byte)Convert.ToInt32(this.PublicKeyToken.Substring(i,2),16);
-					b[i>>1] = v;
+					b[i>>1] = (byte)Convert.ToInt32(this.PublicKeyToken.Substring(i,2),16);
 				}
 				name.SetPublicKeyToken(b);
 			}

@@ -21,9 +21,7 @@ namespace Elrora.Shared
 
 		public TriBool(bool value)
 		{
-			// Assumes TriBoolValue.No is 0 and Yes is 1, the same mapping the int and bool
-			// operators rely on.
-			this._value = (TriBoolValue) (value ? 1 : 0);
+			this._value = value ? TriBoolValue.Yes : TriBoolValue.No;
 		}
 
 		public const TriBoolValue No = TriBoolValue.No;
@@ -111,7 +109,7 @@ namespace Elrora.Shared
 		// TriBool t = true;
 		public static implicit operator TriBool(bool b)
 		{
-			return new TriBool((TriBoolValue)(b?1:0));
+			return new TriBool(b);
 		}
 
 		// Allows the following without casting:
@@ -251,9 +249,9 @@ namespace Elrora.Shared
 				TriBool tb = (TriBool)value;
 				object[] args = new object[] { tb.Value };
 				Type[] argTypes = new Type[] { typeof(TriBoolValue) };
-				ConstructorInfo cags = typeof(TriBool).GetConstructor(argTypes);
+				ConstructorInfo constructor = typeof(TriBool).GetConstructor(argTypes);
 
-				return new InstanceDescriptor(cags, args);
+				return new InstanceDescriptor(constructor, args);
 			}
 
 			return base.ConvertTo(context, culture, value, destinationType);
