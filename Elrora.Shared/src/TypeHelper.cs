@@ -209,8 +209,7 @@ namespace Elrora.Shared
 
 				_searchFolder = System.IO.Path.GetDirectoryName(path);
 
-				Type[] types = a.GetTypes();
-				return types;
+				return a.GetTypes();
 			}
 			finally
 			{
@@ -284,23 +283,23 @@ namespace Elrora.Shared
 		{
 			// <path> is singly unqualified
 
-			Assembly o = TryFolderFindFolder(path, readToMemory, domain);
+			Assembly o = TryLoadAssemblyFile(path, readToMemory, domain);
 			if(o!=null && CompareNames(o.GetName(),name))
 				return o;
 
 			// <path> might be a directory holding the assembly: doubly qualified
-			o = TryFolderFindFolder(System.IO.Path.Combine(path, name.Name), readToMemory, domain);
+			o = TryLoadAssemblyFile(System.IO.Path.Combine(path, name.Name), readToMemory, domain);
 			if(o!=null  && CompareNames(o.GetName(),name))
 				return o;
 
 			// <path> might be a folder named after the .dll
-			o = TryFolderFindFolder(System.IO.Path.Combine(path + ".dll", name.Name), readToMemory, domain);
+			o = TryLoadAssemblyFile(System.IO.Path.Combine(path + ".dll", name.Name), readToMemory, domain);
 
 			if(o!=null  && CompareNames(o.GetName(),name))
 				return o;
 
 			// <path> might be a folder named after the .exe
-			o = TryFolderFindFolder(System.IO.Path.Combine(path + ".exe", name.Name), readToMemory, domain);
+			o = TryLoadAssemblyFile(System.IO.Path.Combine(path + ".exe", name.Name), readToMemory, domain);
 
 			if(o!=null  && CompareNames(o.GetName(),name))
 				return o;
@@ -308,7 +307,7 @@ namespace Elrora.Shared
 			return null;
 		}
 
-		private static Assembly TryFolderFindFolder(string path, bool readToMemory, AppDomain domain)
+		private static Assembly TryLoadAssemblyFile(string path, bool readToMemory, AppDomain domain)
 		{
 			string p;
 
@@ -324,7 +323,7 @@ namespace Elrora.Shared
 				return LoadIndirect(p,domain);
 
 			// LoadFrom is required for compatibility with ASP.NET
-			return Assembly.LoadFrom(p, null);
+			return Assembly.LoadFrom(p);
 		}
 
 		private static bool CompareNames(System.Reflection.AssemblyName name1, ParsedAssemblyName name2)
