@@ -91,9 +91,7 @@ namespace Elrora.Shared  {
 			ArrayList triedAssemblies = new ArrayList();
 
 			for(int i = 0; i < max; i++) {
-				Assembly asm = null;
-
-				asm = GetAssemblyFromStack(trace, i);
+				Assembly asm = GetAssemblyFromStack(trace, i);
 
 				// Each assembly is searched at most once per call, even if many frames come from
 				// it.

@@ -60,7 +60,7 @@ namespace Elrora.Shared {
 
 		private static int ctob(char c) {
 			if(c >= '0' && c <= '9')
-				return (byte)(c - '0');
+				return c - '0';
 			if(c >= 'A' && c <= 'F')
 				return c - 'A' + 10;
 			else if(c >= 'a' && c <= 'f')
@@ -167,8 +167,8 @@ namespace Elrora.Shared {
 
 			dateTime = DateTime.UtcNow;
 			date = date.ToUniversalTime();
-			date = date.AddHours((double)offset);
-			dateTime = dateTime.AddHours((double)offset);
+			date = date.AddHours(offset);
+			dateTime = dateTime.AddHours(offset);
 			timeSpan = dateTime.Subtract(date);
 			// Days is positive for past dates and negative for future ones.
 			double days = timeSpan.TotalDays;
@@ -241,7 +241,7 @@ namespace Elrora.Shared {
 			date = date.ToUniversalTime();
 			string dateStamp = FormatDate(date, offset, provider, ref shortDuration);
 
-			return string.Format(provider, "{0} @ {1:h:mm tt}", dateStamp, date.AddHours((double)offset));
+			return string.Format(provider, "{0} @ {1:h:mm tt}", dateStamp, date.AddHours(offset));
 		}
 
 		/// <summary>
@@ -510,9 +510,9 @@ namespace Elrora.Shared {
 						if(matchVal.StartsWith("&#")) {
 							// Only decimal numeric entities are handled: "&#65;" gives "A". Any other,
 							// such as "&#x41;" or "&#;", is left as written.
-							int match2;
-							if(int.TryParse(matchVal.Substring(2, matchVal.Length - 3), NumberStyles.None, CultureInfo.InvariantCulture, out match2))
-								return new string(Convert.ToChar(match2), 1);
+							int code;
+							if(int.TryParse(matchVal.Substring(2, matchVal.Length - 3), NumberStyles.None, CultureInfo.InvariantCulture, out code))
+								return new string(Convert.ToChar(code), 1);
 						}
 						break;
                 }
