@@ -52,9 +52,9 @@ namespace Elrora.Shared {
 
 		public static event AdditionalInfoEventHandler NeedAdditionalInfo {
 			[MethodImplAttribute(MethodImplOptions.Synchronized)] 
-			add { ct += value; }
+			add { _needAdditionalInfo += value; }
 			[MethodImplAttribute(MethodImplOptions.Synchronized)] 
-			remove { ct -= value; }
+			remove { _needAdditionalInfo -= value; }
 		}
 
 		public static void RegisterProcessor( string key, IExceptionProcessor processor ) {
@@ -89,7 +89,7 @@ namespace Elrora.Shared {
 		private static bool _enabled = true;
 		private static Hashtable _processors = new Hashtable();
 		private static ExceptionConfigSettings _settings;
-		private static AdditionalInfoEventHandler ct;
+		private static AdditionalInfoEventHandler _needAdditionalInfo;
 		private static ExceptionConfigSettings _config;
 
 		public static bool Process(Exception ex, bool noInteractive, NameValueCollection additionalInformation) {
@@ -188,7 +188,7 @@ namespace Elrora.Shared {
 			try {
 				AdditionalInfoEventArgs e = new AdditionalInfoEventArgs(additionalInformation, ex);
 				e.IsInteractive = false;
-				if(ct != null) ct(null, e);
+				if(_needAdditionalInfo != null) _needAdditionalInfo(null, e);
 				foreach( SecurePackageFile file in e.Files ) {
 					securePackage.Files.Add( file );
 				}
@@ -372,12 +372,12 @@ namespace Elrora.Shared {
 				// Create the exception node and add the type attribute
 				XmlNode node = doc.CreateElement( "Exception" );
 				XmlNode addinfo = null;
-				XmlAttribute type = doc.CreateAttribute( "type" );
-				type.Value = ex.GetType().FullName;
-				node.Attributes.Append( type );
-				type = doc.CreateAttribute( "id" );
-				type.Value = Guid.NewGuid().ToString("N");
-				node.Attributes.Append( type );
+				XmlAttribute attribute = doc.CreateAttribute( "type" );
+				attribute.Value = ex.GetType().FullName;
+				node.Attributes.Append( attribute );
+				attribute = doc.CreateAttribute( "id" );
+				attribute.Value = Guid.NewGuid().ToString("N");
+				node.Attributes.Append( attribute );
 
 				// Walk exception properties
 				foreach( PropertyInfo prop in ex.GetType().GetProperties(BindingFlags.GetProperty | BindingFlags.GetField | BindingFlags.Public | BindingFlags.Instance) ) {
@@ -399,12 +399,12 @@ namespace Elrora.Shared {
 						foreach(string key in nvc.Keys) {
 							foreach(string str in nvc.GetValues(key)) {
 								XmlNode item = doc.CreateElement("Item");
-								type = doc.CreateAttribute("key");
-								type.Value = key;
-								item.Attributes.Append(type);
-								type = doc.CreateAttribute("value");
-								type.Value = str;
-								item.Attributes.Append(type);
+								attribute = doc.CreateAttribute("key");
+								attribute.Value = key;
+								item.Attributes.Append(attribute);
+								attribute = doc.CreateAttribute("value");
+								attribute.Value = str;
+								item.Attributes.Append(attribute);
 								current.AppendChild(item);
 							}
 						}
@@ -414,12 +414,12 @@ namespace Elrora.Shared {
 					if(val is IDictionary) {
 						foreach( DictionaryEntry o in (IDictionary)val ) {
 							XmlNode item = doc.CreateElement("Item");
-							type = doc.CreateAttribute("key");
-							type.Value = (o.Key == null) ? "" : o.Key.ToString();
-							item.Attributes.Append(type);
-							type = doc.CreateAttribute("value");
-							type.Value = (o.Value == null) ? "" : o.Value.ToString();
-							item.Attributes.Append(type);
+							attribute = doc.CreateAttribute("key");
+							attribute.Value = (o.Key == null) ? "" : o.Key.ToString();
+							item.Attributes.Append(attribute);
+							attribute = doc.CreateAttribute("value");
+							attribute.Value = (o.Value == null) ? "" : o.Value.ToString();
+							item.Attributes.Append(attribute);
 							current.AppendChild(item);
 						}
 						node.AppendChild(current);
@@ -428,9 +428,9 @@ namespace Elrora.Shared {
 					if(val is ICollection) {
 						foreach(object o in (ICollection)val) {
 							XmlNode item = doc.CreateElement("Item");
-							type = doc.CreateAttribute("value");
-							type.Value = (o == null) ? "" : o.ToString();
-							item.Attributes.Append(type);
+							attribute = doc.CreateAttribute("value");
+							attribute.Value = (o == null) ? "" : o.ToString();
+							item.Attributes.Append(attribute);
 							current.AppendChild(item);
 						}
 						node.AppendChild(current);
@@ -452,12 +452,12 @@ namespace Elrora.Shared {
 						if(values == null) continue;
 						foreach(string value in values) {
 							XmlNode item = doc.CreateElement("Item");
-							type = doc.CreateAttribute("key");
-							type.Value = key;
-							item.Attributes.Append(type);
-							type = doc.CreateAttribute("value");
-							type.Value = value;
-							item.Attributes.Append(type);
+							attribute = doc.CreateAttribute("key");
+							attribute.Value = key;
+							item.Attributes.Append(attribute);
+							attribute = doc.CreateAttribute("value");
+							attribute.Value = value;
+							item.Attributes.Append(attribute);
 							addinfo.AppendChild(item);
 						}
 					}
@@ -477,30 +477,30 @@ namespace Elrora.Shared {
 							XmlNode item = doc.CreateElement("Assembly");
 							try {
 								item.InnerXml = asm.FullName;
-								type = doc.CreateAttribute("fileVersion");
-								type.Value = TypeHelper.GetAssemblyVersion(asm).ToString();
-								item.Attributes.Append(type);
-								type = doc.CreateAttribute("location");
+								attribute = doc.CreateAttribute("fileVersion");
+								attribute.Value = TypeHelper.GetAssemblyVersion(asm).ToString();
+								item.Attributes.Append(attribute);
+								attribute = doc.CreateAttribute("location");
 								if(asm.GlobalAssemblyCache) {
-									type.Value = "[GAC]";
+									attribute.Value = "[GAC]";
 								} else if(!(asm is AssemblyBuilder)) {
 									if(asm.Location.Length > 0 && 0 == String.Compare("file://", 0, asm.CodeBase, 0, 7, true, CultureInfo.InvariantCulture)) {
-										type.Value = asm.Location;
+										attribute.Value = asm.Location;
 									} else {
-										type.Value = asm.CodeBase;
+										attribute.Value = asm.CodeBase;
 									}
 								} else {
-									type.Value = "[DYNAMIC]";
+									attribute.Value = "[DYNAMIC]";
 								}
-								item.Attributes.Append(type);
-								type = doc.CreateAttribute("system");
+								item.Attributes.Append(attribute);
+								attribute = doc.CreateAttribute("system");
 								string asmName = asm.FullName;
 								if( asmName.StartsWith("mscorlib") || asmName.StartsWith("System") || asmName.StartsWith("Microsoft.") || asmName.StartsWith("vshost") ) {
-									type.Value = "true";
+									attribute.Value = "true";
 								} else {
-									type.Value = "false";
+									attribute.Value = "false";
 								}
-								item.Attributes.Append(type);
+								item.Attributes.Append(attribute);
 							} catch(Exception error) {
 								item.InnerText = error.Message;
 							}
@@ -538,10 +538,10 @@ namespace Elrora.Shared {
 		}
 
 		public static void RequestAdditionalInfo( Exception ex, NameValueCollection additionalInformation, Hashtable state, bool isInteractive ) {
-			if(ct != null) {
+			if(_needAdditionalInfo != null) {
 				AdditionalInfoEventArgs e = new AdditionalInfoEventArgs(additionalInformation, ex);
 				e.IsInteractive = isInteractive;
-				ct(null, e);
+				_needAdditionalInfo(null, e);
 				SecurePackage pkg = state["SecurePackage"] as SecurePackage;
 				foreach( SecurePackageFile file in e.Files ) {
 					SecurePackageFile existing = pkg.Files[file.Path];
@@ -691,10 +691,10 @@ namespace Elrora.Shared {
 					Type declaringType = mb.DeclaringType;
 					if (declaringType != null)
 					{
-						String typeName = declaringType.Namespace;
-						if (typeName != null)
+						String namespaceName = declaringType.Namespace;
+						if (namespaceName != null)
 						{
-							sb.Append(typeName);
+							sb.Append(namespaceName);
 							if (sb != null)
 							{
 								sb.Append(".");
