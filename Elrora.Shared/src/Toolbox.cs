@@ -147,20 +147,17 @@ namespace Elrora.Shared
 			Stream s = null;
 			try
 			{
-				Image img = null;
 				s = Toolbox.GetResource(address.ToString());
 				if(s == null) return null;
 
-				if(img == null)
-					img = Image.FromStream(s);
+				Image img = Image.FromStream(s);
 
 				if(img == null)
 					return null;
 
 				try
 				{
-					Bitmap bmp = new Bitmap(img, img.Size);
-					return bmp;
+					return new Bitmap(img, img.Size);
 				}
 				finally
 				{
@@ -236,8 +233,7 @@ namespace Elrora.Shared
 				{
 					try
 					{
-						Stream fileStream = File.OpenRead(tempFile);
-						return fileStream;
+						return File.OpenRead(tempFile);
 					}
 					catch {}
 				}
@@ -378,13 +374,13 @@ namespace Elrora.Shared
 				int result = SafeNativeMethods.GetNamedSecurityInfo(path,
 					isRegKey ? SafeNativeMethods.SE_REGISTRY_KEY : SafeNativeMethods.SE_FILE_OBJECT,
 					SafeNativeMethods.DACL_SECURITY_INFORMATION,
-					(IntPtr)0,	// ownership information not needed
-					(IntPtr)0,	// SACL not needed
+					IntPtr.Zero,	// ownership information not needed
+					IntPtr.Zero,	// SACL not needed
 					out pOldDACL,
-					(IntPtr)0,	// new DACL will be built directly, SD not needed
+					IntPtr.Zero,	// new DACL will be built directly, SD not needed
 					out pSD);
                 
-				if(result == 0)
+				if(result == SafeNativeMethods.ERROR_SUCCESS)
 				{
 					SafeNativeMethods.EXPLICIT_ACCESS access = new SafeNativeMethods.EXPLICIT_ACCESS();
 					access.AccessPermissions = 0xF01FFFFF;
@@ -411,15 +407,15 @@ namespace Elrora.Shared
 										         pOldDACL, 
 										         out pNewDACL);
 
-					if(result == 0)
+					if(result == SafeNativeMethods.ERROR_SUCCESS)
 					{
 						result = SafeNativeMethods.SetNamedSecurityInfo(path,
 							isRegKey ? SafeNativeMethods.SE_REGISTRY_KEY : SafeNativeMethods.SE_FILE_OBJECT,
 							SafeNativeMethods.DACL_SECURITY_INFORMATION | SafeNativeMethods.UNPROTECTED_DACL_SECURITY_INFORMATION,
-							(IntPtr)0,	// ownership information not needed
-							(IntPtr)0,	// SACL not needed
+							IntPtr.Zero,	// ownership information not needed
+							IntPtr.Zero,	// SACL not needed
 							pNewDACL,
-							(IntPtr)0);	// SD not needed
+							IntPtr.Zero);	// SD not needed
 
 						if(result != SafeNativeMethods.ERROR_SUCCESS)
 							throw new System.ComponentModel.Win32Exception( result );
@@ -674,7 +670,7 @@ namespace Elrora.Shared
 			// The background image is applied once at creation, starting fully transparent when
 			// fading in.
 			if(this.BackgroundImage != null
-				&& (object)_theBitmap != (object)this.BackgroundImage)
+				&& _theBitmap != this.BackgroundImage)
 			{
 				UseBitmap(this.BackgroundImage as Bitmap, 
 					(_fadeInForm ? 0 : (int)(this.Opacity * 255)));
