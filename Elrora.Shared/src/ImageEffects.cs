@@ -268,14 +268,14 @@ namespace Elrora.Shared
 				// Each kernel cell becomes a byte offset from the centre pixel, so the inner loop
 				// needs no multiplication.
 				int[,]	pixelOffsets = PreCalculatePixelOffsets(matrix, imageData.Stride);
-				int[,]	pixelOffsetsCompliment = null;
+				int[,]	pixelOffsetsComplement = null;
 
 				int		divisor = matrix.Factor;
 				int		bias = matrix.Offset;
 
 				if (matrix.IsIsotropic)
 				{
-					pixelOffsetsCompliment = PreCalculatePixelOffsetsCompliment(matrix, imageData.Stride);
+					pixelOffsetsComplement = PreCalculatePixelOffsetsComplement(matrix, imageData.Stride);
 				}
 
 				int[][] aMatrix = new int[midy][];
@@ -315,7 +315,7 @@ namespace Elrora.Shared
 							// do the bit matrix thingy
 							for (int cy = 0; cy < midy; cy++)
 							{
-								int[] _aMatrix = aMatrix[cy];
+								int[] weights = aMatrix[cy];
 
 								int ax = ix + cy;
 
@@ -326,42 +326,42 @@ namespace Elrora.Shared
 								{
 									for (int cx = 0; cx < midx; cx++)
 									{
-										int _xx = _aMatrix[cx];
+										int weight = weights[cx];
 
-										div0 -= _xx;
-										div1 -= _xx;
+										div0 -= weight;
+										div1 -= weight;
 									}
 									
 									continue;
 								}
 
-								int[] _aOff = aOff[cy];
+								int[] offsets = aOff[cy];
 								int nx = x - halfx;
 
 								for (int cx = 0; cx < midx; cx++)
 								{
-									int _aOff_cx = _aOff[cx];
-									int _xx = _aMatrix[cx];
+									int offset = offsets[cx];
+									int weight = weights[cx];
 									int nxx = nx + cx;
 
 									if (nxx < 0 || nxx >= width)
 									{
-										div0 -= _xx;
-										div1 -= _xx;
+										div0 -= weight;
+										div1 -= weight;
 									}
-									else if (*((int*)(p + (_aOff_cx >> 2))) == 0) // transparent pixel 
+									else if (*((int*)(p + (offset >> 2))) == 0) // transparent pixel 
 									{ // if the pixel is transparent we'll ignore it in the divisor
-										div0 -= _xx;
+										div0 -= weight;
 									}
 									else
 									{
 										// Pixels are stored as B, G, R, A in memory. So tot2 is
 										// blue, tot1 green, tot0 red and tot3 alpha, and they are
 										// written back in that same order.
-										tot2 += pixel[_aOff_cx++] * _xx;
-										tot1 += pixel[_aOff_cx++] * _xx;
-										tot0 += pixel[_aOff_cx++] * _xx;
-										tot3 += pixel[_aOff_cx++] * _xx;
+										tot2 += pixel[offset++] * weight;
+										tot1 += pixel[offset++] * weight;
+										tot0 += pixel[offset++] * weight;
+										tot3 += pixel[offset++] * weight;
 									}
 								}
 							}
@@ -400,9 +400,6 @@ namespace Elrora.Shared
 					// result.
 					if(matrix.IsIsotropic)
 					{
-						int _midy = midy;
-						int _midx = midx;
-
 						// unlock the main data, as it was locked under read only (we're making another pair, no need to have this pair locked then forced to relock it)
 						image.UnlockBits(imageData);
 						imageData = null;
@@ -422,20 +419,20 @@ namespace Elrora.Shared
 						workPtr = (byte*)retData.Scan0.ToPointer();
 						p = (int*)pixel;
 
-						aOff = new int[_midy][];
-						for(int i = 0; i < _midy; i++)
+						aOff = new int[midy][];
+						for(int i = 0; i < midy; i++)
 						{
-							int[] matrixRow = new int[_midx];
-							for(int j = 0; j < _midx; j++)
-								matrixRow[j] =  pixelOffsetsCompliment[i, j];
+							int[] matrixRow = new int[midx];
+							for(int j = 0; j < midx; j++)
+								matrixRow[j] =  pixelOffsetsComplement[i, j];
 							aOff[i] = matrixRow;
 						}
 
 						aMatrix = new int[midx][];
-						for(int i = 0; i < _midy; i++)
+						for(int i = 0; i < midy; i++)
 						{
-							int[] matrixRow = new int[_midx];
-							for(int j = 0; j < _midx; j++)
+							int[] matrixRow = new int[midx];
+							for(int j = 0; j < midx; j++)
 								matrixRow[j] =  matrix.Matrix[j, i];
 							aMatrix[i] = matrixRow;
 						}
@@ -453,48 +450,48 @@ namespace Elrora.Shared
 
 								// do the bit matrix thingy
 								ix = x - halfxOffset;
-								for (int cx = 0; cx < _midy; cx++)
+								for (int cx = 0; cx < midy; cx++)
 								{
-									int[] _aMatrix = aMatrix[cx];
+									int[] weights = aMatrix[cx];
 
 									int ax = ix + cx;
 
 									if (ax < 0 || ax >= width)
 									{
-										for (int cy = 0; cy < _midx; cy++)
+										for (int cy = 0; cy < midx; cy++)
 										{
-											int _xx = _aMatrix[cy];
+											int weight = weights[cy];
 
-											div0 -= _xx;
-											div1 -= _xx;
+											div0 -= weight;
+											div1 -= weight;
 										}
 
 										continue;
 									}
 
-									int[] _aOff = aOff[cx];
+									int[] offsets = aOff[cx];
 
-									for (int cy = 0; cy < _midx; cy++)
+									for (int cy = 0; cy < midx; cy++)
 									{
-										int _aOff_cx = _aOff[cy];
-										int _xx = _aMatrix[cy];
+										int offset = offsets[cy];
+										int weight = weights[cy];
 										int nxx = iy + cy;
 
 										if (nxx < 0 || nxx >= height)
 										{
-											div0 -= _xx;
-											div1 -= _xx;
+											div0 -= weight;
+											div1 -= weight;
 										}
-										else if (*((int*)(p + (_aOff_cx >> 2))) == 0) // transparent pixel 
+										else if (*((int*)(p + (offset >> 2))) == 0) // transparent pixel 
 										{ // if the pixel is transparent we'll ignore it in the divisor
-											div0 -= _xx;
+											div0 -= weight;
 										}
 										else
 										{
-											tot2 += pixel[_aOff_cx++] * _xx;
-											tot1 += pixel[_aOff_cx++] * _xx;
-											tot0 += pixel[_aOff_cx++] * _xx;
-											tot3 += pixel[_aOff_cx++] * _xx;
+											tot2 += pixel[offset++] * weight;
+											tot1 += pixel[offset++] * weight;
+											tot0 += pixel[offset++] * weight;
+											tot3 += pixel[offset++] * weight;
 										}
 									}
 								}
@@ -615,7 +612,7 @@ namespace Elrora.Shared
 		/// Same layout with the axes swapped. For a 3×1 kernel with a stride of 400, the offsets
 		/// become -400, 0 and 400, which is the vertical pass.
 		/// </summary>
-		private static int[,] PreCalculatePixelOffsetsCompliment(ConvolutionMatrix matrix, int scanline)
+		private static int[,] PreCalculatePixelOffsetsComplement(ConvolutionMatrix matrix, int scanline)
 		{
 			int		matrixHeight = matrix.DimY;
 			int		matrixWidth = matrix.DimX;
@@ -647,10 +644,10 @@ namespace Elrora.Shared
 		public static ConvolutionMatrix CreateGaussianMatrix(float amount)
 		{
 			// first check to see if one already exists for us to use
-			object _dictObj = _gaussianMatrices[amount];
-			if(_dictObj != null)
+			object cached = _gaussianMatrices[amount];
+			if(cached != null)
 			{
-				return (ConvolutionMatrix)_dictObj;
+				return (ConvolutionMatrix)cached;
 			}
 
 			// Double-checked lookup: a second caller that was waiting for the lock finds the
@@ -658,8 +655,8 @@ namespace Elrora.Shared
 			Monitor.Enter(typeof(ImageEffects));
 			try
 			{ // scope
-				_dictObj = _gaussianMatrices[amount];
-				if(_dictObj == null)
+				cached = _gaussianMatrices[amount];
+				if(cached == null)
 				{
 					int sum = 0;
 					// The size is the amount rounded up, then made odd so there is a centre cell.
@@ -721,8 +718,8 @@ namespace Elrora.Shared
 						}
 					}
 
-					_dictObj = new ConvolutionMatrix(filter, sum, 0, true);
-					_gaussianMatrices[amount] = (ConvolutionMatrix)_dictObj;
+					cached = new ConvolutionMatrix(filter, sum, 0, true);
+					_gaussianMatrices[amount] = cached;
 				}
 			} // scope
 			finally
@@ -730,7 +727,7 @@ namespace Elrora.Shared
 				Monitor.Exit(typeof(ImageEffects));
 			}
 
-			return (ConvolutionMatrix)_dictObj;
+			return (ConvolutionMatrix)cached;
 		}
 		#endregion CreateGaussianMatrix
 
