@@ -163,21 +163,16 @@ namespace Elrora.Shared
 
 			Rectangle rctContentBounds = GetOffsetRectangle(Size);
 
-			using (StringFormat sf = this.MakeStringFormat())
+			if (_url != null)
 			{
-				if (_url != null)
-				{
-					// The underline is applied to a temporary font only, so the Font property
-					// itself keeps no underline.
-					using (Font drawFont = new Font(this.Font, this.Font.Style | FontStyle.Underline))
-						using (SolidBrush drawBrush = new SolidBrush(this.ForeColor))
-							ImageEffects.PaintText(e.Graphics, Text, this.ForeColor, drawFont, base.TextAlign, 0, 0, Image, false, _dropShadow, rctContentBounds);
-				}
-				else
-				{
-					using (SolidBrush drawBrush = new SolidBrush(this.ForeColor))
-						ImageEffects.PaintText(e.Graphics, Text, this.ForeColor, Font, base.TextAlign, 0, 0, Image, false, _dropShadow, rctContentBounds);
-				}
+				// The underline is applied to a temporary font only, so the Font property
+				// itself keeps no underline.
+				using (Font drawFont = new Font(this.Font, this.Font.Style | FontStyle.Underline))
+					ImageEffects.PaintText(e.Graphics, Text, this.ForeColor, drawFont, base.TextAlign, 0, 0, Image, false, _dropShadow, rctContentBounds);
+			}
+			else
+			{
+				ImageEffects.PaintText(e.Graphics, Text, this.ForeColor, Font, base.TextAlign, 0, 0, Image, false, _dropShadow, rctContentBounds);
 			}
 		}
 
